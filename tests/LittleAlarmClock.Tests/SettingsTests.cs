@@ -12,7 +12,7 @@ namespace LittleAlarmClock.Tests
         [Fact]
         public void SettingsAreKeptInSettingsIni()
         {
-            File.Delete(AppDomain.CurrentDomain.BaseDirectory + "settings.ini");
+            File.Delete(AppDomain.CurrentDomain.BaseDirectory + "\\settings.ini");
             Assert.Equal(10, Settings.Alarm_Duration);
 
             Settings.Alarm_Duration = 3;
