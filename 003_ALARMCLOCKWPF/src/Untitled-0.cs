@@ -500,9 +500,11 @@ namespace ALARM_CLOCK_WPF
             string xmlPath = System.AppDomain.CurrentDomain.BaseDirectory + "\\" + xmlFileName;
             try
             {
+                // The reader is closed before parsing, so an unreadable file does not stay open.
                 StreamReader sr = new StreamReader(xmlPath);
-                xmlRoot = XElement.Parse(sr.ReadToEnd());
+                string text = sr.ReadToEnd();
                 sr.Close();
+                xmlRoot = XElement.Parse(text);
             }
             catch
             {
@@ -679,7 +681,8 @@ namespace ALARM_CLOCK_WPF
                        && ((string)el.Element("Note") == target.Note)
                        && ((int)el.Element("Snooze") == target.Snooze)
                        select el;
-            foreach (var el in linq)
+            // A copy is gone over, as removing an element ends a query still running over them.
+            foreach (var el in linq.ToList())
             {
                 el.Remove();
             }

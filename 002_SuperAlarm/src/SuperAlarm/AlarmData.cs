@@ -164,9 +164,9 @@ namespace SuperAlarm
             }
             else
             {
-                // For a single-date alarm the value comes from CompareTo, so only its sign
-                // (earlier, same day or later) is meaningful.
-                i = DateTime.Parse(alarm.Repeat).CompareTo(DateTime.Now.Date);
+                // For a single-date alarm the value is the whole-day difference, negative for a
+                // past date.
+                i = (DateTime.Parse(alarm.Repeat).Date - DateTime.Now.Date).Days;
             }
             return i;
         }
@@ -179,9 +179,11 @@ namespace SuperAlarm
                 // The file lives beside the program, so the program folder must be writable for
                 // Db_Save.
                 string filepath = AppDomain.CurrentDomain.BaseDirectory + XML_KEY;
+                // The reader is closed before parsing, so an unreadable file does not stay open.
                 StreamReader sw = new StreamReader(filepath);
-                alarms = XElement.Parse(sw.ReadToEnd());
+                string text = sw.ReadToEnd();
                 sw.Close();
+                alarms = XElement.Parse(text);
             }
             catch
             {
@@ -242,7 +244,8 @@ namespace SuperAlarm
                                   (string)el.Element("Note") == target.Note &&
                                   (int)el.Element("Snooze") == target.Snooze
                           select el;
-            foreach (var el in matches)
+            // A copy is gone over, as removing an element ends a query still running over them.
+            foreach (var el in matches.ToList())
                 el.Remove();
         }
 

@@ -45,9 +45,9 @@ namespace SuperAlarm
             set
             {
                 repeat = value;
-                // Any value other than the full weekly list is taken as a one-off date, so every
+                // Any value other than the weekly marker "Mon~SUN" is taken as a one-off date, so every
                 // day flag is cleared.
-                if (value != "sun,mon,tue,wed,thu,fri,sat")
+                if (value != "Mon~SUN")
                 {
                     sun = mon = tue = wed = thu = fri = sat = false;
                 }
@@ -140,22 +140,22 @@ namespace SuperAlarm
         }
 
         /// <summary>
-        /// Once any day flag is set, Repeat returns to the full weekly list, so process() treats
+        /// Once any day flag is set, Repeat returns to the weekly marker "Mon~SUN", so process() treats
         /// the alarm as a repeating one.
         /// </summary>
         void Clear_M_Sat()
         {
-            repeat = "sun,mon,tue,wed,thu,fri,sat";
+            repeat = "Mon~SUN";
         }
         /// <summary>
-        /// Only one-off alarms are handled: a weekly alarm keeps the repeat list and is left alone,
+        /// Only one-off alarms are handled: a weekly alarm keeps the weekly marker and is left alone,
         /// and a disabled alarm is never touched.
         /// </summary>
         public void process()
         {
             if (!this.Enable)
                 return;
-            if (this.Repeat == "sun,mon,tue,wed,thu,fri,sat")
+            if (this.Repeat == "Mon~SUN")
                 return;
             DateTime d = new DateTime();
             try
