@@ -98,6 +98,8 @@ namespace ALARM_CLOCK_WPF
         private void SPEC_RandProcList()
         {
             //随机播放
+            if (RandomMusicList.Count == 0)
+                return;
             var rand = new Random();
             var r = rand.Next(0, RandomMusicList.Count);
             try
@@ -492,8 +494,8 @@ namespace ALARM_CLOCK_WPF
         XElement xmlRoot = XElement.Parse("<Root></Root>");
 
         /// <summary>
-        /// A missing or unreadable alarms.xml leaves an empty Root, so the first Db_Save creates
-        /// the file.
+        /// A missing alarms.xml leaves an empty Root, so the first Db_Save creates the file. A
+        /// damaged or locked one throws, so Db_Save cannot overwrite the alarms in it.
         /// </summary>
         public AlarmData()
         {
@@ -506,7 +508,7 @@ namespace ALARM_CLOCK_WPF
                 sr.Close();
                 xmlRoot = XElement.Parse(text);
             }
-            catch
+            catch (FileNotFoundException)
             {
                 xmlRoot = XElement.Parse("<Root></Root>");
             }
@@ -705,12 +707,11 @@ namespace ALARM_CLOCK_WPF
         public List<Alarm> Alarm_GetRecentlyAlarms(int count)
         {        
             List<Alarm> ret = new List<Alarm>();
-            // The day scan stops at the number of stored alarms. With two alarms, only today and
-            // tomorrow are searched.
+            // The day scan stops once every stored alarm is listed, as no later day can add one.
             int All_Count =  xmlRoot.Elements("Alarm").Count();
             for (int i = 0; i < 7; i++)
             {
-                if (i >= All_Count)
+                if (ret.Count >= All_Count)
                     return ret;
                 DateTime date = DateTime.Now;
                 date = date.AddDays(i);

@@ -61,7 +61,10 @@ namespace ALARM_CLOCK_WPF
         private void btn_Snooze_Click(object sender, EventArgs e)
         {
             EndRinging();
-            alarm.Time = DateTime.Now.TimeOfDay + alarm.SnoozeTS;
+            // The snooze rings once, on the date it falls on, which is tomorrow past midnight.
+            DateTime snoozeEnd = DateTime.Now + alarm.SnoozeTS;
+            alarm.Repeat = snoozeEnd.Date.ToString();
+            alarm.Time = snoozeEnd.TimeOfDay;
             AlarmCommand.RunAlarm(alarm);
         }
 

@@ -2,6 +2,7 @@ using ALARM_CLOCK_WPF;
 using SuperAlarm;
 using System;
 using System.IO;
+using System.Xml;
 using Xunit;
 
 namespace LittleAlarmClock.Tests
@@ -69,15 +70,15 @@ namespace LittleAlarmClock.Tests
         }
 
         [Fact]
-        public void AnEmptyAlarmsXmlLoadsNoAlarmsAndStillSaves()
+        public void ADamagedAlarmsXmlThrowsAndIsNotKeptOpen()
         {
-            File.WriteAllText(xmlPath, "");
-            alarmData.Db_Load();
-            Assert.Empty(alarmData.Alarm_GetAll());
-            alarmData.Alarm_Add(OneOff(1, "08:00"));
-            alarmData.Db_Save();
-            alarmData.Db_Load();
-            Assert.Single(alarmData.Alarm_GetAll());
+            File.WriteAllText(xmlPath, "<Alarms><Alarm>");
+            Assert.Throws<XmlException>(() => alarmData.Db_Load());
+            File.WriteAllText(twinXmlPath, "<Root>");
+            Assert.Throws<XmlException>(() => new AlarmData());
+            // Both readers were closed, so the files can be written again.
+            File.WriteAllText(xmlPath, "<Alarms/>");
+            File.WriteAllText(twinXmlPath, "<Root/>");
         }
 
         [Fact]
@@ -91,12 +92,12 @@ namespace LittleAlarmClock.Tests
         [Fact]
         public void TwinAlarmDataAddsSavesReloadsAndDeletes()
         {
-            File.WriteAllText(twinXmlPath, "");
+            File.Delete(twinXmlPath);
             Alarm twin = new Alarm { Enable = true, TimeStr = "08:00", Repeat = "0", Note = "twin" };
             AlarmData data = new AlarmData();
             data.Alarm_Add(twin);
             data.Alarm_Add(twin);
-            data.Alarm_Add(new Alarm { Enable = true, TimeStr = "09:00", Repeat = "1", Mon = true });
+            data.Alarm_Add(new Alarm { Enable = true, TimeStr = "09:00", Repeat = DateTime.Today.AddDays(2).ToString() });
             data.Db_Save();
 
             data = new AlarmData();
@@ -105,6 +106,7 @@ namespace LittleAlarmClock.Tests
             data.Alarm_Delete(all[0]);
             data.Db_Save();
             Assert.Equal("09:00", Assert.Single(new AlarmData().Alarm_GetAll()).TimeStr);
+            Assert.Equal("09:00", data.Alarm_GetNextAlarm().TimeStr);
         }
     }
 
@@ -127,12 +129,14 @@ namespace LittleAlarmClock.Tests
         [Fact]
         public void NextAlarmIsTheEarliestEnabledOne()
         {
+            alarmData.Alarm_Add(AlarmStorageTests.Weekly(DateTime.Today.AddDays(4).DayOfWeek, "05:00"));
+            Assert.Equal(DateTime.Today.AddDays(4).AddHours(5), alarmData.Alarm_GetNextAlarm().RunTime());
+
             alarm disabled = AlarmStorageTests.OneOff(1, "07:00");
             disabled.Enable = false;
             alarmData.Alarm_Add(disabled);
             alarmData.Alarm_Add(AlarmStorageTests.OneOff(1, "09:00"));
             alarmData.Alarm_Add(AlarmStorageTests.OneOff(1, "08:00"));
-            alarmData.Alarm_Add(AlarmStorageTests.Weekly(DateTime.Today.AddDays(2).DayOfWeek, "05:00"));
 
             Assert.Equal(DateTime.Today.AddDays(1).AddHours(8), alarmData.Alarm_GetNextAlarm().RunTime());
             Assert.Equal(new[] { "08:00", "09:00", "05:00" }, alarmData.Alarm_GetRecentlyAlarms(3).ConvertAll(a => a.TimeStr));

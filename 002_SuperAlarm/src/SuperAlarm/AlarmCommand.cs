@@ -83,12 +83,12 @@ namespace SuperAlarm
         private static void checkTimer_Tick(Object sender, EventArgs e)
         {
             TimeNow = DateTime.Now;
-            // Matches to the minute, not the exact time, so a one-second tick cannot step past it;
-            // seconds are ignored.
-            if (alarmRunTime.Date == TimeNow.Date && alarmRunTime.Hour == TimeNow.Hour && alarmRunTime.Minute == TimeNow.Minute)
+            // Fires at the first tick at or after the alarm minute, so a minute with no tick, as
+            // after sleep, rings late rather than never.
+            if (TimeNow >= alarmRunTime)
             {
-                // Stopped before notifying, because ShowDialog blocks until closed and the minute
-                // would otherwise match again on later ticks.
+                // Stopped before notifying, because ShowDialog blocks until closed and later ticks
+                // would otherwise match again.
                 checkTimer.Stop();
                 AlarmCommand_OnAlarming(new Object(), new EventArgs());
             }

@@ -185,8 +185,10 @@ namespace SuperAlarm
                 sw.Close();
                 alarms = XElement.Parse(text);
             }
-            catch
+            catch (FileNotFoundException)
             {
+                // Only a missing file starts an empty store. A damaged or locked one throws, so
+                // Db_Save cannot overwrite the alarms in it.
                 alarms = XElement.Parse(@"<Alarms/>");
             }
         }
@@ -266,17 +268,15 @@ namespace SuperAlarm
         {
             List<alarm> result = new List<alarm>();  //will hold no alarms for the week, do not return null
 
-            // Used as an upper bound on how many days are scanned, together with the seven-day
-            // limit.
+            // Once every stored alarm is listed no later day can add one, so the scan stops there,
+            // or after seven days.
             int alarmCount = alarms.Elements("Alarm").Count();
             alarm newAlarm;
 
             DateTime date = DateTime.Now;   //set now
             for (int i = 0; i < 7; i++)
             {   //fool proof: set upper limit week
-                // With few alarms the scan stops early. For example, with 2 alarms only days 0 to
-                // 2 are checked.
-                if (i > alarmCount)
+                if (result.Count >= alarmCount)
                 {
                     return result;
                 }
@@ -370,13 +370,14 @@ namespace SuperAlarm
                 alarm.Fri = (random.Next(0, 2) == 0 ? true : false);
                 alarm.Sat = (random.Next(0, 2) == 0 ? true : false);
 
+                // With no day drawn the alarm is a one-off: process() in Alarm_Add dates "0".
                 if (!alarm.Sun && !alarm.Mon && !alarm.Tue && !alarm.Wed && !alarm.Thu && !alarm.Fri && !alarm.Sat)
                 {
-                    alarm.Repeat = "Mon~SUN";
+                    alarm.Repeat = "0";
                 }
                 else
                 {
-                    alarm.Repeat = "2014-09-08";
+                    alarm.Repeat = "Mon~SUN";
                 }
 
                 alarm.Note = "TESTING!! ALARM. #" + i;
