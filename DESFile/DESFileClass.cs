@@ -37,22 +37,22 @@ using System.Runtime.CompilerServices;
             /// Returns false when lengths differ, and stops at the first differing byte.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private static bool BytesAreEqual(byte[] i, byte[] o)
+            private static bool BytesAreEqual(byte[] a, byte[] b)
             {
-                if (i.Length == o.Length)
+                if (a.Length == b.Length)
                 {
-                    int ab = 0;
-                    while (ab < i.Length)
+                    int i = 0;
+                    while (i < a.Length)
                     {
-                        if (i[ab] != o[ab])
+                        if (a[i] != b[i])
                         {
-                            return default(bool);
+                            return false;
                         }
-                        ab = checked(ab + 1);
+                        i++;
                     }
                     return true;
                 }
-                return default(bool);
+                return false;
             }
 
             /// <summary>
@@ -60,80 +60,80 @@ using System.Runtime.CompilerServices;
             /// by the caller.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private static SymmetricAlgorithm GetCryptoAlgorithm(string i, byte[] o)
+            private static SymmetricAlgorithm GetCryptoAlgorithm(string password, byte[] salt)
             {
-                PasswordDeriveBytes ab = new PasswordDeriveBytes(i, o, StringTable.Get(0), 1000);
-                SymmetricAlgorithm ac = System.Security.Cryptography.Rijndael.Create();
-                ac.KeySize = 256;
+                PasswordDeriveBytes keyBytes = new PasswordDeriveBytes(password, salt, StringTable.Get(0), 1000);
+                SymmetricAlgorithm algorithm = System.Security.Cryptography.Rijndael.Create();
+                algorithm.KeySize = 256;
                 // 256 / 8 = 32 key bytes.
-                ac.Key = ab.GetBytes(checked((int)Math.Round((double)ac.KeySize / 8.0)));
-                ac.Padding = PaddingMode.PKCS7;
-                return ac;
+                algorithm.Key = keyBytes.GetBytes(algorithm.KeySize / 8);
+                algorithm.Padding = PaddingMode.PKCS7;
+                return algorithm;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private static byte[] GetRandomByteArray(int i)
+            private static byte[] GetRandomByteArray(int length)
             {
-                byte[] o = new byte[i];
-                gRnd.GetBytes(o);
-                return o;
+                byte[] bytes = new byte[length];
+                gRnd.GetBytes(bytes);
+                return bytes;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public static void EncryptFile(string inFile, string outFile, string password)
             {
-                using (FileStream i = File.OpenRead(inFile))
+                using (FileStream input = File.OpenRead(inFile))
                 {
-                    using (FileStream o = File.Create(outFile))
+                    using (FileStream output = File.Create(outFile))
                     {
-                        long ab = i.Length;
+                        long length = input.Length;
                         checked
                         {
                             // Files over int.MaxValue bytes throw OverflowException here, before
                             // the output is written.
-                            int ac = (int)ab;
-                            byte[] ad = new byte[0x20000];
-                            int ae = -1;
-                            int af = 0;
+                            int checkedLength = (int)length;
+                            byte[] buffer = new byte[0x20000];
+                            int bytesRead = -1;
+                            int dataRead = 0;
                             // Rijndael's default 128-bit block needs a 16-byte IV.
-                            byte[] ag = GetRandomByteArray(16);
+                            byte[] iv = GetRandomByteArray(16);
                             // A fresh random salt per file gives each file its own key for the
                             // same password.
-                            byte[] ah = GetRandomByteArray(16);
-                            SymmetricAlgorithm ai = GetCryptoAlgorithm(password, ah);
-                            ai.IV = ag;
+                            byte[] salt = GetRandomByteArray(16);
+                            SymmetricAlgorithm algorithm = GetCryptoAlgorithm(password, salt);
+                            algorithm.IV = iv;
                             // IV and salt are written unencrypted, because decryption needs them
                             // before it can derive the key.
-                            o.Write(ag, 0, ag.Length);
-                            o.Write(ah, 0, ah.Length);
-                            HashAlgorithm aj = SHA256.Create();
-                            using (CryptoStream ak = new CryptoStream(o, ai.CreateEncryptor(), CryptoStreamMode.Write))
+                            output.Write(iv, 0, iv.Length);
+                            output.Write(salt, 0, salt.Length);
+                            HashAlgorithm hashAlgorithm = SHA256.Create();
+                            using (CryptoStream encryptStream = new CryptoStream(output, algorithm.CreateEncryptor(), CryptoStreamMode.Write))
                             {
                                 // Writing the plaintext through this stream into Stream.Null feeds
                                 // the SHA-256 hash without keeping a copy.
-                                using (CryptoStream al = new CryptoStream(Stream.Null, aj, CryptoStreamMode.Write))
+                                using (CryptoStream hashStream = new CryptoStream(Stream.Null, hashAlgorithm, CryptoStreamMode.Write))
                                 {
-                                    BinaryWriter am = new BinaryWriter(ak);
+                                    BinaryWriter writer = new BinaryWriter(encryptStream);
                                     // The length comes before the flag. DecryptFile reads both in
                                     // this order.
-                                    am.Write(ab);
-                                    am.Write(FileHeaderFlag);
-                                    while ((ae = i.Read(ad, 0, ad.Length)) != 0)
+                                    writer.Write(length);
+                                    writer.Write(FileHeaderFlag);
+                                    while ((bytesRead = input.Read(buffer, 0, buffer.Length)) != 0)
                                     {
-                                        ak.Write(ad, 0, ae);
-                                        al.Write(ad, 0, ae);
-                                        af += ae;
+                                        encryptStream.Write(buffer, 0, bytesRead);
+                                        hashStream.Write(buffer, 0, bytesRead);
+                                        dataRead += bytesRead;
                                     }
-                                    al.Flush();
-                                    // Closing finalizes the hash. aj.Hash is not available before
-                                    // this.
-                                    al.Close();
-                                    byte[] an = aj.Hash;
-                                    ak.Write(an, 0, an.Length);
-                                    ak.Flush();
+                                    hashStream.Flush();
+                                    // Closing finalizes the hash. hashAlgorithm.Hash is not available
+                                    // before this.
+                                    hashStream.Close();
+                                    byte[] hash = hashAlgorithm.Hash;
+                                    encryptStream.Write(hash, 0, hash.Length);
+                                    encryptStream.Flush();
                                     // Closing writes the last block with PKCS7 padding. Without it
                                     // the tail of the file is lost.
-                                    ak.Close();
+                                    encryptStream.Close();
                                 }
                             }
                         }
@@ -144,40 +144,40 @@ using System.Runtime.CompilerServices;
             [MethodImpl(MethodImplOptions.NoInlining)]
             public static void DecryptFile(string inFile, string outFile, string password)
             {
-                using (FileStream i = File.OpenRead(inFile))
+                using (FileStream input = File.OpenRead(inFile))
                 {
-                    using (FileStream o = File.Create(outFile))
+                    using (FileStream output = File.Create(outFile))
                     {
                         checked
                         {
-                            int ab = (int)i.Length;
-                            byte[] ac = new byte[0x20000];
-                            int ad = -1;
-                            int ae = 0;
-                            int af = 0;
-                            byte[] ag = new byte[16];
-                            i.Read(ag, 0, 16);
-                            byte[] ah = new byte[16];
-                            i.Read(ah, 0, 16);
+                            int checkedLength = (int)input.Length;
+                            byte[] buffer = new byte[0x20000];
+                            int bytesRead = -1;
+                            int totalRead = 0;
+                            int dataRead = 0;
+                            byte[] iv = new byte[16];
+                            input.Read(iv, 0, 16);
+                            byte[] salt = new byte[16];
+                            input.Read(salt, 0, 16);
                             // Same derivation as encryption, so the same password and stored salt
                             // give the same key.
-                            SymmetricAlgorithm ai = GetCryptoAlgorithm(password, ah);
-                            ai.IV = ag;
+                            SymmetricAlgorithm algorithm = GetCryptoAlgorithm(password, salt);
+                            algorithm.IV = iv;
                             // Counts the 32 IV and salt bytes already consumed.
-                            ae = 32;
-                            long aj = -1;
-                            HashAlgorithm ak = SHA256.Create();
-                            using (CryptoStream al = new CryptoStream(i, ai.CreateDecryptor(), CryptoStreamMode.Read))
+                            totalRead = 32;
+                            long storedLength = -1;
+                            HashAlgorithm hashAlgorithm = SHA256.Create();
+                            using (CryptoStream decryptStream = new CryptoStream(input, algorithm.CreateDecryptor(), CryptoStreamMode.Read))
                             {
-                                using (CryptoStream am = new CryptoStream(Stream.Null, ak, CryptoStreamMode.Write))
+                                using (CryptoStream hashStream = new CryptoStream(Stream.Null, hashAlgorithm, CryptoStreamMode.Write))
                                 {
-                                    BinaryReader an = new BinaryReader(al);
-                                    aj = an.ReadInt64();
-                                    ulong ao = an.ReadUInt64();
+                                    BinaryReader reader = new BinaryReader(decryptStream);
+                                    storedLength = reader.ReadInt64();
+                                    ulong headerFlag = reader.ReadUInt64();
                                     // With a wrong password the decrypted header is effectively
                                     // random, so this check rejects it before any output is
                                     // written.
-                                    if (FileHeaderFlag != ao)
+                                    if (FileHeaderFlag != headerFlag)
                                     {
                                         throw new CryptoHelpException(StringTable.Get(16));
                                     }
@@ -185,36 +185,36 @@ using System.Runtime.CompilerServices;
                                     // the trailing hash is not copied to the output. Example:
                                     // 300000 bytes gives 2 full chunks (262144) and a remainder of
                                     // 37856.
-                                    long ap = aj / 0x20000;
-                                    long aq = aj % 0x20000;
-                                    for (int ar = 0; ar < ap; ar = checked(ar + 1))
+                                    long chunks = storedLength / 0x20000;
+                                    long remainder = storedLength % 0x20000;
+                                    for (int chunk = 0; chunk < chunks; chunk++)
                                     {
-                                        ad = al.Read(ac, 0, ac.Length);
-                                        o.Write(ac, 0, ad);
-                                        am.Write(ac, 0, ad);
-                                        ae += ad;
-                                        af += ad;
+                                        bytesRead = decryptStream.Read(buffer, 0, buffer.Length);
+                                        output.Write(buffer, 0, bytesRead);
+                                        hashStream.Write(buffer, 0, bytesRead);
+                                        totalRead += bytesRead;
+                                        dataRead += bytesRead;
                                     }
-                                    if (aq > 0)
+                                    if (remainder > 0)
                                     {
-                                        ad = al.Read(ac, 0, (int)aq);
-                                        o.Write(ac, 0, ad);
-                                        am.Write(ac, 0, ad);
-                                        ae += ad;
-                                        af += ad;
+                                        bytesRead = decryptStream.Read(buffer, 0, (int)remainder);
+                                        output.Write(buffer, 0, bytesRead);
+                                        hashStream.Write(buffer, 0, bytesRead);
+                                        totalRead += bytesRead;
+                                        dataRead += bytesRead;
                                     }
-                                    am.Flush();
-                                    am.Close();
-                                    o.Flush();
+                                    hashStream.Flush();
+                                    hashStream.Close();
+                                    output.Flush();
                                     // The output file is closed and fully written before the hash
                                     // is checked, so it remains on disk when the check throws.
-                                    o.Close();
-                                    byte[] @as = ak.Hash;
+                                    output.Close();
+                                    byte[] hash = hashAlgorithm.Hash;
                                     // HashSize 256 / 8 = 32 bytes, the size of the hash written by
                                     // EncryptFile.
-                                    byte[] at = new byte[checked((int)(Math.Round((double)ak.HashSize / 8.0) - 1.0 + 1.0))];
-                                    ad = al.Read(at, 0, at.Length);
-                                    if (at.Length != ad || !BytesAreEqual(at, @as))
+                                    byte[] storedHash = new byte[hashAlgorithm.HashSize / 8];
+                                    bytesRead = decryptStream.Read(storedHash, 0, storedHash.Length);
+                                    if (storedHash.Length != bytesRead || !BytesAreEqual(storedHash, hash))
                                     {
                                         throw new CryptoHelpException(StringTable.Get(30));
                                     }
@@ -222,7 +222,7 @@ using System.Runtime.CompilerServices;
                             }
                             // Catches a stored length larger than the data actually present, where
                             // reads came back short.
-                            if (af != aj)
+                            if (dataRead != storedLength)
                             {
                                 throw new CryptoHelpException(StringTable.Get(44));
                             }
