@@ -59,7 +59,7 @@ namespace SuperAlarm
             set
             {
                 sun = value;
-                if (value) Clear_M_Sat();
+                if (value) SetWeekly();
             }
         }
         public bool Mon
@@ -68,7 +68,7 @@ namespace SuperAlarm
             set
             {
                 mon = value;
-                if (value) Clear_M_Sat();
+                if (value) SetWeekly();
             }
         }
         public bool Tue
@@ -77,7 +77,7 @@ namespace SuperAlarm
             set
             {
                 tue = value;
-                if (value) Clear_M_Sat();
+                if (value) SetWeekly();
             }
         }
         public bool Wed
@@ -86,7 +86,7 @@ namespace SuperAlarm
             set
             {
                 wed = value;
-                if (value) Clear_M_Sat();
+                if (value) SetWeekly();
             }
         }
         public bool Thu
@@ -95,7 +95,7 @@ namespace SuperAlarm
             set
             {
                 thu = value;
-                if (value) Clear_M_Sat();
+                if (value) SetWeekly();
             }
         }
         public bool Fri
@@ -104,7 +104,7 @@ namespace SuperAlarm
             set
             {
                 fri = value;
-                if (value) Clear_M_Sat();
+                if (value) SetWeekly();
             }
         }
         public bool Sat
@@ -113,7 +113,7 @@ namespace SuperAlarm
             set
             {
                 sat = value;
-                if (value) Clear_M_Sat();
+                if (value) SetWeekly();
             }
         }
 
@@ -143,7 +143,7 @@ namespace SuperAlarm
         /// Once any day flag is set, Repeat returns to the weekly marker "Mon~SUN", so process() treats
         /// the alarm as a repeating one.
         /// </summary>
-        void Clear_M_Sat()
+        void SetWeekly()
         {
             repeat = "Mon~SUN";
         }

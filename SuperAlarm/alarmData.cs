@@ -4,13 +4,11 @@ using System.Linq;
 using System.Xml.Linq;
 using System.IO;
 
-using System.Security.AccessControl;
-
 namespace SuperAlarm
 {
     public static class alarmData
     {
-        private const string XML_KEY = @"alarms.xml";
+        private const string XML_FILENAME = @"alarms.xml";
         private static XElement alarms;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -22,32 +20,30 @@ namespace SuperAlarm
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static SuperAlarm.alarm ToAlarm(XElement i)
+        private static SuperAlarm.alarm ToAlarm(XElement el)
         {
             // Explicit casts of bool and int throw if an element is missing, so every stored alarm
             // must hold Time, Enable, the seven day flags and Snooze. Note, Repeat and Music come
             // back null when absent.
             return new alarm {
-                Time = TimeSpan.Parse((string)i.Element("Time")),
-                Enable = (bool)i.Element("Enable"),
-                Repeat = (string)i.Element("Repeat"),
-                Sun = (bool)i.Element("Sun"),
-                Mon = (bool)i.Element("Mon"),
-                Tue = (bool)i.Element("Tue"),
-                Wed = (bool)i.Element("Wed"),
-                Thu = (bool)i.Element("Thu"),
-                Fri = (bool)i.Element("Fri"),
-                Sat = (bool)i.Element("Sat"),
-                Note = (string)i.Element("Note"),
-                Snooze = (int)i.Element("Snooze"),
-                Music = (string)i.Element("Music")
+                Time = TimeSpan.Parse((string)el.Element("Time")),
+                Enable = (bool)el.Element("Enable"),
+                Repeat = (string)el.Element("Repeat"),
+                Sun = (bool)el.Element("Sun"),
+                Mon = (bool)el.Element("Mon"),
+                Tue = (bool)el.Element("Tue"),
+                Wed = (bool)el.Element("Wed"),
+                Thu = (bool)el.Element("Thu"),
+                Fri = (bool)el.Element("Fri"),
+                Sat = (bool)el.Element("Sat"),
+                Note = (string)el.Element("Note"),
+                Snooze = (int)el.Element("Snooze"),
+                Music = (string)el.Element("Music")
             };
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string DayKey(DayOfWeek i)
+        private static string DayKey(DayOfWeek day)
         {
-
-            var day = i;
             // The returned keys match the element names used for the day flags, so they can be
             // passed straight to Element().
             switch (day)
@@ -77,8 +73,7 @@ namespace SuperAlarm
         }
         private static string DayKeyAfter(int i)
         {
-            DateTime now = DateTime.Now;
-            return DayKey(now.AddDays(i).DayOfWeek);
+            return DayKey(DateTime.Now.AddDays(i).DayOfWeek);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string myDoubleDigitStr(int num)
@@ -178,11 +173,11 @@ namespace SuperAlarm
             {
                 // The file lives beside the program, so the program folder must be writable for
                 // Db_Save.
-                string filepath = AppDomain.CurrentDomain.BaseDirectory + XML_KEY;
+                string filepath = AppDomain.CurrentDomain.BaseDirectory + XML_FILENAME;
                 // The reader is closed before parsing, so an unreadable file does not stay open.
-                StreamReader sw = new StreamReader(filepath);
-                string text = sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(filepath);
+                string text = sr.ReadToEnd();
+                sr.Close();
                 alarms = XElement.Parse(text);
             }
             catch (FileNotFoundException)
@@ -197,8 +192,8 @@ namespace SuperAlarm
         public static void Alarm_Add(alarm newAlarm)
         {
             // process() runs before the fields are read so that TimeStr reflects the current Time.
-            newAlarm.process(); ;
-            XElement el = new XElement("Alarm", new object[]{
+            newAlarm.process();
+            XElement el = new XElement("Alarm",
 				new XElement("Time", newAlarm.TimeStr),
 				new XElement("Enable", newAlarm.Enable),
 				new XElement("Repeat", newAlarm.Repeat),
@@ -212,7 +207,7 @@ namespace SuperAlarm
 				new XElement("Note", newAlarm.Note),
 				new XElement("Snooze", newAlarm.Snooze),
 				new XElement("Music", newAlarm.Music)
-			});
+			);
             alarms.Add(el);
         }
 
@@ -254,7 +249,7 @@ namespace SuperAlarm
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Db_Save()
         {
-            string filepath = AppDomain.CurrentDomain.BaseDirectory + XML_KEY;
+            string filepath = AppDomain.CurrentDomain.BaseDirectory + XML_FILENAME;
             // The whole file is rewritten from memory each time. Changes not saved are lost when
             // the program closes.
             StreamWriter sw = new StreamWriter(filepath, false);
