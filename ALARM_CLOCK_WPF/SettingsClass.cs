@@ -50,7 +50,7 @@ namespace ALARM_CLOCK_WPF
               
                 // Convert.ToBoolean accepts only "True" or "False" (any case). Any other stored
                 // text throws FormatException.
-                return Convert.ToBoolean(ReadValue(StringTable.Get(654), StringTable.Get(668), StringTable.Get(690), iniFilePath));;
+                return Convert.ToBoolean(ReadValue(StringTable.Get(654), StringTable.Get(668), StringTable.Get(690), iniFilePath));
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -130,12 +130,8 @@ namespace ALARM_CLOCK_WPF
                 else
                 {
                     string value = StringTable.Get(1320);
-                    bool flag1 = !(registryKey.GetValue(value) == null);
-                    if (registryKey != null)
-                    {
-                        registryKey.Close();
-                    }
-                    flag = flag1;
+                    flag = registryKey.GetValue(value) != null;
+                    registryKey.Close();
                 }
                 return flag;
             }

@@ -1,5 +1,3 @@
-using ALARM_CLOCK_WPF;
-
 namespace ALARM_CLOCK_WPF
 {
     class AdminAutoStart

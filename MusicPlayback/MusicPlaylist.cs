@@ -108,7 +108,7 @@ namespace MusicPlayback
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Pause()
         {
-            player.Pause = true;;
+            player.Pause = true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StopPlayback()
